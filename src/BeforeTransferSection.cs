@@ -1,0 +1,7 @@
+using System.Diagnostics.CodeAnalysis;
+using UnityEngine;
+
+[SuppressMessage("ReSharper", "InconsistentNaming")]
+public class BeforeTransferSection : MonoBehaviour
+{
+}
