@@ -72,7 +72,7 @@ public class MenuScene : MonoBehaviour
 
     public void OnButtonLevel()
     {
-        GameManager.playType = PlayType.level;
+        GameManager.playType = PlayType.classic;
         Singleton<TransitionScene>.Instance.ChangeScene("Menu");
     }
 

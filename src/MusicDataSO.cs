@@ -18,6 +18,8 @@ public class MusicDataSO : ScriptableObject
     {
         Debug.Log("MusicDataSO OnEnable");
         string[] allMusicFile = Directory.GetFiles(Application.streamingAssetsPath + "/MusicDataAsset/");
+        // The file order decides which level gets which song, so read them sorted by name.
+        Array.Sort(allMusicFile, StringComparer.Ordinal);
         for (int i = 0; i < allMusicFile.Length; i++)
         {
             string file = allMusicFile[i];

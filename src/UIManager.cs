@@ -1,4 +1,3 @@
-using PathologicalGames;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -59,7 +58,7 @@ public class UIManager : MonoBehaviour
     }
     void Start()
     {
-        if (GameManager.playType == GameManager.PlayType.normal)
+        if (GameManager.playType == PlayType.classic)
         {
             int level = UserData.CurrentLevel;
 
