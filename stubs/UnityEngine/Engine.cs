@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
 
-        internal static bool buildingPrefab;
+        internal static bool buildingPrefab, deferAwake;
         internal static readonly List<GameObject> allObjects = new List<GameObject>();
         internal static readonly List<Component> pendingStarts = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -96,7 +96,17 @@ namespace UnityEngine
             var scene = scenes[name];
             sceneName = name;
             sceneIndex = scene.index;
-            scene.build();
+            var before = new HashSet<GameObject>(allObjects);
+            deferAwake = true;
+            try
+            {
+                scene.build();
+            }
+            finally
+            {
+                deferAwake = false;
+            }
+            foreach (var go in allObjects.Where(g => !before.Contains(g) && g._transform._parent == null).ToList()) Activate(go);
             ProcessDestroys();
             if (!first)
                 foreach (var c in LiveBehaviours().Where(c => c.awoken).ToList())
@@ -163,7 +173,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void LogException(Exception e)
+        public static void LogException(Exception e)
         {
             exceptionCount++;
             Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
@@ -197,7 +207,7 @@ namespace UnityEngine
             c._go = go;
             go.components.Add(c);
             FillSerializedDefaults(c);
-            if (go.live && go.activeInHierarchy) Awaken(c);
+            if (go.live && go.activeInHierarchy && !deferAwake) Awaken(c);
             return c;
         }
 
@@ -263,14 +273,14 @@ namespace UnityEngine
 
         internal static void ActiveChanged(GameObject go, bool before)
         {
-            if (!go.live || go.destroyed || before == go.activeInHierarchy) return;
+            if (!go.live || go.destroyed || deferAwake || before == go.activeInHierarchy) return;
             if (go.activeInHierarchy) Activate(go);
             else Deactivate(go);
         }
 
         internal static void EnabledChanged(Behaviour b)
         {
-            if (!b._go.live || !b._go.activeInHierarchy || !b.awoken || !(b is MonoBehaviour)) return;
+            if (!b._go.live || deferAwake || !b._go.activeInHierarchy || !b.awoken || !(b is MonoBehaviour)) return;
             if (b._enabled && !b.enabledNotified)
             {
                 b.enabledNotified = true;
@@ -418,7 +428,7 @@ namespace UnityEngine
             if (parent != null) root._transform.SetParent(parent, false);
             if (position.HasValue) root._transform.position = position.Value;
             if (rotation.HasValue) root._transform.rotation = rotation.Value;
-            if (root.live) Activate(root);
+            if (root.live && !deferAwake) Activate(root);
             return (T)map[original];
         }
 

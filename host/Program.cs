@@ -1,0 +1,15 @@
+// Starts the game at the Menu scene and reads the player's commands, one a line.
+using System;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            Scenes.Start();
+            string line;
+            while ((line = Console.ReadLine()) != null && Commands.Run(line)) { }
+        }
+    }
+}
