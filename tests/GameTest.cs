@@ -12,9 +12,11 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    protected readonly System.Collections.Generic.List<string> Log = new System.Collections.Generic.List<string>();
 
     protected GameTest()
     {
+        Application.logMessageReceived += Keep;
         Directory.CreateDirectory(dataDir);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataDir);
         UserData.CurrentLevel = 1;
@@ -44,10 +46,18 @@ public abstract class GameTest : IDisposable
 
     protected static T Get<T>(string path) => Find(path).GetComponent<T>();
 
+    void Keep(string message, string stackTrace, LogType type) => Log.Add(message);
+
+    protected bool Logged(string line) => Log.Contains(line);
+
+    protected static float Music => SoundManager.instance.GetMusic().time;
+
     public void Dispose()
     {
-        Assert.Equal(0, Engine.exceptionCount);
+        Application.logMessageReceived -= Keep;
+        int exceptions = Engine.exceptionCount;
         Engine.Reset();
         try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        Assert.Equal(0, exceptions);
     }
 }
