@@ -247,6 +247,10 @@ public class SoundManager : MonoBehaviour
 	IEnumerator IEAddSoundToButtonAndToggle()
 	{
 		yield return new WaitForEndOfFrame ();
+		foreach (Button button in FindObjectsOfType<Button> ())
+			button.onClick.AddListener (ButtonSound);
+		foreach (Toggle toggle in FindObjectsOfType<Toggle> ())
+			toggle.onValueChanged.AddListener (ToggleSound);
 	}
 	
 	public void Mute()

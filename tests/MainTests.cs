@@ -122,6 +122,26 @@ public class MainTests : GameTest
     }
 
     [Fact]
+    public void CoinsThroughTheTurnsArePickedOnTheirBeats()
+    {
+        StartLevel(1);
+        Run("tap");
+        var coins = Engine.LiveObjects.Select(g => g.GetComponent<Coin>()).Where(c => c != null).ToList();
+        int picked = 0;
+        for (int f = 0; f < 60 * 12; f++)
+        {
+            Drive.For(1.01f / 60);
+            foreach (var coin in coins.Where(c => !c).ToList())
+            {
+                Assert.InRange(Music - coin.timeLine, -0.15f, 0.05f);
+                coins.Remove(coin);
+                picked++;
+            }
+        }
+        Assert.True(picked > 15);
+    }
+
+    [Fact]
     public void CheckOnTimeAnswersOnTimeSlowOrFast()
     {
         StartLevel(1);

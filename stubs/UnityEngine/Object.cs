@@ -41,6 +41,9 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type) => Engine.FindObjectOfType(type);
 
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.allObjects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+
         public static void print(object message) => Debug.Log(message);
 
         public override string ToString() => name + " (" + GetType().Name + ")";
