@@ -102,7 +102,6 @@ namespace UnityEngine
 
         public bool isDone => loader.done;
         public string error => loader.done ? loader.error : null;
-        public byte[] bytes => loader.data;
 
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) =>
             AudioClip.FromMpeg(Path.GetFileNameWithoutExtension(loader.url), loader.data);
@@ -155,11 +154,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequestAsyncOperation
-    {
-        internal UnityWebRequest request;
-        public bool isDone => request.isDone;
-    }
+    public class UnityWebRequestAsyncOperation { }
 
     public class UnityWebRequest
     {
@@ -171,7 +166,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             downloadHandler.loader = new Loader(url);
-            return new UnityWebRequestAsyncOperation { request = this };
+            return new UnityWebRequestAsyncOperation();
         }
 
         public bool isDone => downloadHandler.isDone;

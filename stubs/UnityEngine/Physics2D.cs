@@ -76,7 +76,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -134,7 +133,7 @@ namespace UnityEngine
             foreach (var (self, other) in new[] { (a, b), (b, a) })
             {
                 if (!self) continue;
-                object arg = trigger ? (object)other : new Collision2D { gameObject = other.gameObject, collider = other };
+                object arg = trigger ? (object)other : new Collision2D { gameObject = other.gameObject };
                 foreach (var script in self.GetComponents<MonoBehaviour>())
                     Engine.Send(script, trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D", arg);
             }

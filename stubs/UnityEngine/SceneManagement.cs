@@ -4,7 +4,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -12,6 +11,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Loads at the end of the frame, as Unity does.</summary>
         public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 
-        public static Scene GetActiveScene() => new Scene { name = Engine.sceneName, buildIndex = Engine.sceneIndex };
+        public static Scene GetActiveScene() => new Scene { name = Engine.sceneName };
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale = 1;
@@ -22,12 +21,11 @@ namespace UnityEngine
             unscaledDeltaTime = step;
             deltaTime = step * timeScale;
             time += deltaTime;
-            unscaledTime += step;
         }
 
         internal static void Reset()
         {
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0;
+            time = deltaTime = unscaledDeltaTime = 0;
             timeScale = 1;
         }
     }
@@ -138,7 +136,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void LogWarning(object message) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
     }
 
@@ -256,8 +253,6 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position) => points[index] = position;
 
         public void SetPositions(Vector3[] positions) => points = positions.ToList();
-
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     public class ParticleSystemRenderer : Renderer { }
