@@ -210,13 +210,19 @@ namespace Host
 
         static CameraFollow FollowCamera() => Common().AddComponent<CameraFollow>();
 
+        /// <summary>A canvas holding the sound toggle, and the scene's SoundManager.</summary>
+        static Transform SoundCanvas()
+        {
+            var canvasGo = UI("Canvas", null);
+            canvasGo.AddComponent<Canvas>();
+            SoundManager(SoundToggle(canvasGo.transform));
+            return canvasGo.transform;
+        }
+
         static void BuildMain()
         {
             var follow = FollowCamera();
-            var canvasGo = UI("Canvas", null);
-            canvasGo.AddComponent<Canvas>();
-            var c = canvasGo.transform;
-            SoundManager(SoundToggle(c));
+            var c = SoundCanvas();
             var gm = Obj("GameManager").AddComponent<GameManager>();
             var ways = Obj("WayInitialization").AddComponent<WayInitialization>();
             var shop = Obj("ShopManager").AddComponent<ShopManager>();
@@ -281,10 +287,7 @@ namespace Host
         static void BuildTutorial()
         {
             var follow = FollowCamera();
-            var canvasGo = UI("Canvas", null);
-            canvasGo.AddComponent<Canvas>();
-            var c = canvasGo.transform;
-            SoundManager(SoundToggle(c));
+            var c = SoundCanvas();
             var car = Car(follow);
             var track = new Track(p.ways, Obj("level", null, "level").transform, new Vector2(0, -6.23f - 3), Vector2.up);
             track.Straight();
