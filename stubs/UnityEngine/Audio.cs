@@ -2,7 +2,6 @@
 // position that advances with the frames. No sound is made.
 using System;
 using System.IO;
-using System.Linq;
 using NLayer;
 
 namespace UnityEngine
@@ -59,8 +58,7 @@ namespace UnityEngine
 
         internal static void StepAll(float dt)
         {
-            foreach (var source in Engine.allObjects.Where(g => !g.destroyed && g.activeInHierarchy)
-                         .SelectMany(g => g.GetComponents<AudioSource>()).ToList())
+            foreach (var source in Object.FindObjectsOfType<AudioSource>())
             {
                 if (!source.isPlaying || !source.enabled) continue;
                 source.time += dt * source.pitch;

@@ -109,7 +109,7 @@ namespace UnityEngine
             foreach (var go in allObjects.Where(g => !before.Contains(g) && g._transform._parent == null).ToList()) Activate(go);
             ProcessDestroys();
             if (!first)
-                foreach (var c in LiveBehaviours().Where(c => c.awoken).ToList())
+                foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.awoken))
                     Send(c, "OnLevelWasLoaded", scene.index);
         }
 
@@ -134,24 +134,16 @@ namespace UnityEngine
             ProcessStarts();
             Physics2D.Step(Time.deltaTime);
             AudioSource.StepAll(Time.deltaTime);
-            foreach (var c in LiveBehaviours().ToList())
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
                 if (c.started && c.isActiveAndEnabled && !c.destroyed && !c._go.pendingDestroy) Send(c, "Update");
             RunCoroutines(false);
             RunInvokes();
             GUI.labels.Clear();
-            foreach (var c in LiveBehaviours().ToList())
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
                 if (c.started && c.isActiveAndEnabled && !c.destroyed) Send(c, "OnGUI");
             RunCoroutines(true);
             ProcessDestroys();
             if (pendingScene != null) LoadScene(pendingScene);
-        }
-
-        static IEnumerable<MonoBehaviour> LiveBehaviours()
-        {
-            foreach (var go in allObjects.ToList())
-                if (!go.destroyed && go.activeInHierarchy)
-                    foreach (var c in go.components.ToList())
-                        if (c is MonoBehaviour m) yield return m;
         }
 
         // ---------------------------------------------------------------- messages

@@ -88,20 +88,17 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
-        static IEnumerable<T> Live<T>() where T : Component =>
-            Engine.allObjects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<T>());
-
-        static List<Collider2D> LiveColliders() => Live<Collider2D>().Where(c => c.enabled).ToList();
+        static List<Collider2D> LiveColliders() => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
 
         internal static void Step(float dt)
         {
-            foreach (var rb in Live<Rigidbody2D>().ToList())
+            foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
                 if (!rb.isKinematic)
                 {
                     var p = rb.transform.position;
                     rb.transform.position = new Vector3(p.x + rb.velocity.x * dt, p.y + rb.velocity.y * dt, p.z);
                 }
-            foreach (var joint in Live<SpringJoint2D>().Where(j => j.enabled && j.connectedBody).ToList())
+            foreach (var joint in Object.FindObjectsOfType<SpringJoint2D>().Where(j => j.enabled && j.connectedBody))
             {
                 var body = joint.transform;
                 Vector2 anchor = joint.connectedBody.transform.position;
@@ -112,11 +109,13 @@ namespace UnityEngine
             }
             var colliders = LiveColliders();
             foreach (var a in colliders.Where(c => c.Moving).ToList())
+            {
+                var shape = a.Shape();
                 foreach (var b in colliders)
                 {
                     if (a == b || a.gameObject == b.gameObject || (b.Moving && a.GetHashCode() > b.GetHashCode())) continue;
                     var key = (a, b);
-                    if (!Overlap(a.Shape(), b.Shape()))
+                    if (!Overlap(shape, b.Shape()))
                     {
                         contacts.Remove(key);
                         continue;
@@ -124,6 +123,7 @@ namespace UnityEngine
                     if (!a || !b || !a.enabled || !b.enabled || !contacts.Add(key)) continue;
                     Touch(a, b);
                 }
+            }
             contacts.RemoveWhere(k => !k.Item1 || !k.Item2);
         }
 
