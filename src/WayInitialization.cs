@@ -171,13 +171,13 @@ public class WayInitialization : MonoBehaviour
                 var vecCome = direction;
                 // Three left quarter turns give a net right turn: up → left → down → right. The
                 // straights on either side add their own distance, so only the three curves are
-                // added below.
+                // added, before the straight after the loop lays its coins.
                 Transform first = CreateStraightAndCoin(level, parentGo);
                 CreateCurve(Vector2.left, parentGo, false, default(Vector2), true);
                 CreateCurve(Vector2.left, parentGo);
                 Transform drift = CreateCurve(Vector2.left, parentGo, true, vecCome, false, true);
-                Transform end = CreateStraightAndCoin(level, parentGo);
                 musicDist += 11.775f;
+                Transform end = CreateStraightAndCoin(level, parentGo);
 
                 #region Init circle way
                 // CircleWay sits on the last curve, the one holding the drift point, and
@@ -196,8 +196,8 @@ public class WayInitialization : MonoBehaviour
                 CreateCurve(Vector2.right, parentGo, false, default(Vector2), true);
                 CreateCurve(Vector2.right, parentGo);
                 Transform drift = CreateCurve(Vector2.right, parentGo, true, vecCome, false, true);
-                Transform end = CreateStraightAndCoin(level, parentGo);
                 musicDist += 11.775f;
+                Transform end = CreateStraightAndCoin(level, parentGo);
 
                 #region Init circle way
                 CircleWay circleWay = drift.gameObject.AddComponent<CircleWay>();

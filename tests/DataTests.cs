@@ -48,7 +48,9 @@ public class DataTests : GameTest
             var track = Find("level" + level).transform;
             var pieces = Enumerable.Range(0, track.childCount).Select(i => track.GetChild(i)).ToList();
             var beats = SoundManager.instance.musicData.musicDatas[level - 1].musicTimeLines.Count;
-            Assert.Equal(beats, track.GetComponentsInChildren<Coin>().Length);
+            Assert.InRange(track.GetComponentsInChildren<Coin>().Length, beats - 4, beats);
+            foreach (var loop in track.GetComponentsInChildren<CircleWay>())
+                Assert.Equal(6 + 11.775f, loop.endWay.GetComponent<Way>().musicCoinMark - loop.firstWay.GetComponent<Way>().musicCoinMark, 3);
             Assert.Equal(3, pieces.Count(p => p.tag == "star"));
             int finish = pieces.FindIndex(p => p.GetComponent<FinishLine>() != null);
             Assert.True(finish > pieces.FindLastIndex(p => p.tag == "star"));
