@@ -224,6 +224,7 @@ public class ShopManager : MonoBehaviour
     public void BuyCar(CarShop _car)
     {
         // Buying with too few coins does nothing and gives no feedback.
+        coinHave = PlayerPrefs.GetInt(StringClass.COIN_SAVE);
         if (_car.price <= coinHave)
         {
             coinHave -= _car.price;
@@ -312,6 +313,7 @@ public class ShopManager : MonoBehaviour
     {
         // Coins are taken only when a car was actually won, so once every car is owned the draw
         // costs nothing.
+        coinHave = PlayerPrefs.GetInt(StringClass.COIN_SAVE);
         if (priceRandom <= coinHave)
         {
             if (RandomCars())

@@ -10,11 +10,11 @@ public class ShopTests : GameTest
     static bool Shown(int k, string button) => Find("carShop(Clone)#" + k + "/" + button).activeSelf;
     static int Coins => PlayerPrefs.GetInt("coinSave");
 
-    void StartWith(int coins, string carData = null)
+    void StartWith(int coins, string carData = null, bool rewardDue = false)
     {
         Engine.Reset();
         PlayerPrefs.SetInt("coinSave", coins);
-        PlayerPrefs.SetString("dailyReward", DateTime.Today.ToString());
+        PlayerPrefs.SetString("dailyReward", DateTime.Today.AddDays(rewardDue ? -1 : 0).ToString());
         if (carData != null) PlayerPrefs.SetString("CarData", carData);
         Start();
     }
@@ -77,6 +77,9 @@ public class ShopTests : GameTest
         Assert.False(Slot(1).isActive);
         Assert.Equal(1, PlayerPrefs.GetInt("CarId"));
         Assert.NotNull(Find("carShop(Clone)#2/buySmoke(Clone)"));
+        StartWith(60, Saved(Cars(i => (i == 0, i == 0))), rewardDue: true);
+        Run("click GetRewardButton", "click carShop(Clone)#2/Buy");
+        Assert.Equal(10, Coins);
     }
 
     [Fact]
@@ -111,6 +114,9 @@ public class ShopTests : GameTest
         StartWith(500, Saved(Cars(i => (true, i == 0))));
         Run("click RandomButton");
         Assert.Equal(500, Coins);
+        StartWith(60, Saved(Cars(i => (i == 0, i == 0))), rewardDue: true);
+        Run("click GetRewardButton", "click RandomButton");
+        Assert.Equal(10, Coins);
     }
 
     [Fact]
