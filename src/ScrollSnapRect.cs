@@ -37,6 +37,8 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler
             // Each slot is taken as 368 wide with a 20 offset: index 2 scrolls content x to -716;
             // y is kept.
             moveTo = new Vector2(-index * 368 + 20, _scrollRect.content.anchoredPosition.y);
+            // A new slide replaces the running one.
+            StopAllCoroutines();
             StartCoroutine(RunIntoPosAt(moveTo, speed));
         }
     }
@@ -49,8 +51,7 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler
 
     private IEnumerator RunIntoPosAt(Vector2 moveTo, float speed)
     {
-        // Waits one frame before each step and stops within 0.1 units; a second call before the
-        // first ends runs both slides at once.
+        // Waits one frame before each step and stops within 0.1 units.
         while (Vector2.Distance(_scrollRect.content.anchoredPosition, moveTo) > 0.1f)
         {
             yield return null;

@@ -99,6 +99,8 @@ public class ShopTests : GameTest
         Assert.Equal(1.25f, Slot(1)._image.transform.localScale.x, 3);
         Assert.Equal(1, Slot(7)._image.transform.localScale.x, 3);
         Assert.True(Shown(7, "Select"));
+        Run("click carShop(Clone)#7/Select", "wait 0.1", "click carShop(Clone)#1/Select", "wait 2");
+        Assert.Equal(20, Find("ShopContent").GetComponent<RectTransform>().anchoredPosition.x, 1);
     }
 
     [Fact]
