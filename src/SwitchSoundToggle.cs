@@ -15,6 +15,12 @@ public class SwitchSoundToggle : MonoBehaviour
     [SerializeField]
     private Sprite s_noSound;
 
+    private void Start()
+    {
+        // The kept SoundManager sets only the first scene's toggle; each later one reads the saved state.
+        SetToggleActive(PlayerPrefs.GetInt(StringClass.MUTED_GAME) == 0);
+    }
+
     public void SetToggleActive(bool isOn)
     {
         _toggle.isOn = isOn;

@@ -204,8 +204,9 @@ public class MenuTests : GameTest
     public void SoundToggleMutesAcrossLaunchesAndMenuMusicMovesOn()
     {
         Start();
-        Run("toggle SoundToggle");
+        Run("toggle SoundToggle", "scene Main", "wait 0.1", "scene Menu", "wait 0.1");
         Assert.Equal(0, AudioListener.volume);
+        Assert.False(Get<Toggle>("SoundToggle").isOn);
         Host.Scenes.Start();
         Run("wait 0.1");
         Assert.Equal(0, AudioListener.volume);
