@@ -98,6 +98,13 @@ public class PlayerMovement : MonoBehaviour
         speed = speedDefault;
     }
 
+    void OnDestroy()
+    {
+        // The pacing loops end with the car.
+        searchCoinGetCoin.Kill();
+        centerSequence.Kill();
+    }
+
     void Update()
     {
         if (!endGame)
@@ -463,8 +470,8 @@ public class PlayerMovement : MonoBehaviour
         float timer2  = 0;
         Transform prevCoin = null;
 
-        // This loops every 0.01 s until it is killed here, by a new drift touch, by ResetVelocity
-        // or by a crash.
+        // This loops every 0.01 s until it is killed here, by a new drift touch, by ResetVelocity,
+        // by a crash or with the car.
         centerSequence = DOTween.Sequence().AppendInterval(0.01f).AppendCallback(()=>{
             var wayT = SearchingStraight();
             if(wayT!=null){

@@ -275,6 +275,8 @@ public class MainTests : GameTest
         Assert.Equal("Main", Engine.sceneName);
         Run("wait 0.3");
         Assert.Equal("Menu", Engine.sceneName);
+        Run("scene Main", "wait 0.1", "tap", "wait 2.5", "click PauseButton", "click PauseHomeButton", "wait 1");
+        Assert.Equal("Menu", Engine.sceneName);
     }
 
     [Fact]
