@@ -57,9 +57,14 @@ namespace Host
                     break;
                 case "scene":
                     Engine.LoadScene(arg);
+                    Engine.Step();
                     break;
                 case "show":
                     Console.Write(Show());
+                    break;
+                case "look":
+                    var looked = Find(arg);
+                    Console.WriteLine(looked == null ? "no object " + arg : Look(arg, looked));
                     break;
                 case "quit":
                     return false;
@@ -121,15 +126,44 @@ namespace Host
             if (player != null)
                 lines.Add(string.Format(CultureInfo.InvariantCulture, "Player ({0:0.00}, {1:0.00}) heading {2:0}",
                     player.transform.position.x, player.transform.position.y, player.transform.eulerAngles.z));
+            var camera = UnityEngine.Object.FindObjectOfType<Camera>();
+            if (camera != null)
+                lines.Add(Format("camera ({0:0.00}, {1:0.00}) background #{2}", camera.transform.position.x, camera.transform.position.y, Hex(camera.backgroundColor, false)));
+            lines.Add(Format("sound volume {0:0.00}", AudioListener.volume));
+            foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
+                lines.Add(Format("music {0} {1} {2:0.00}/{3:0.00}", source.gameObject.name, source.clip.name, source.time, source.clip.length));
             foreach (var go in Hierarchy().Where(g => g.activeInHierarchy))
             {
                 var text = go.GetComponent<Text>();
-                if (text != null) lines.Add(go.name + ": " + text.text);
+                if (text != null && text.color.a > 0) lines.Add(go.name + ": " + text.text);
                 var button = go.GetComponent<Button>();
                 if (button != null) lines.Add("[" + go.name + (button.interactable ? "" : " -") + "]");
+                var toggle = go.GetComponent<Toggle>();
+                if (toggle != null) lines.Add(go.name + (toggle.isOn ? " on" : " off"));
+                var image = go.GetComponent<Image>();
+                if (image != null && image.sprite != null)
+                    lines.Add(go.name + " (" + image.sprite.name + ")" + (image.fillAmount < 1 ? Format(" fill {0:0.00}", image.fillAmount) : ""));
             }
             lines.AddRange(GUI.labels.Select(l => "label: " + l));
             return string.Join("\n", lines) + "\n";
         }
+
+        /// <summary>An object's local and world position, with its sprite and colour when it draws one.</summary>
+        public static string Look(string path, GameObject go)
+        {
+            var t = go.transform;
+            var line = Format("{0} local ({1:0.00}, {2:0.00}) world ({3:0.00}, {4:0.00})", path, t.localPosition.x, t.localPosition.y, t.position.x, t.position.y);
+            var image = go.GetComponent<Image>();
+            var renderer = go.GetComponent<SpriteRenderer>();
+            if (image == null && renderer == null) return line;
+            var sprite = image != null ? image.sprite : renderer.sprite;
+            if (sprite != null) line += " (" + sprite.name + ")";
+            return line + " colour #" + Hex(image != null ? image.color : renderer.color, true);
+        }
+
+        static string Format(string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+
+        static string Hex(Color c, bool alpha) =>
+            string.Concat(new[] { c.r, c.g, c.b, c.a }.Take(alpha ? 4 : 3).Select(v => ((int)Math.Round(Math.Clamp(v, 0, 1) * 255)).ToString("X2")));
     }
 }

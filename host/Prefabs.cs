@@ -53,9 +53,9 @@ namespace Host
                 p.ways.speedUpWaysNumber = 3;
 
                 p.cars.carSprites = Enumerable.Range(1, 7).Select(i => new Sprite("car" + i)).ToArray();
-                p.cars.firstCarEfx = Effect("firstCarEfx");
-                p.cars.sixCarEfx = Effect("sixCarEfx");
-                p.cars.sevenCarEfx = Effect("sevenCarEfx");
+                p.cars.firstCarEfx = Effect("firstCarEfx", false);
+                p.cars.sixCarEfx = Effect("sixCarEfx", false);
+                p.cars.sevenCarEfx = Effect("sevenCarEfx", false);
                 int[] prices = { 0, 100, 200, 300, 400, 800, 1000 };
                 p.cars.carPrices = prices.Select((price, i) => new CarPrice { carType = "car" + (i + 1), price = price }).ToList();
 

@@ -1,4 +1,4 @@
-// Starts the game at the Menu scene and reads the player's commands, one a line.
+// Starts the game at the Menu scene, shows its first frame and reads the player's commands, one a line.
 using System;
 
 namespace Host
@@ -8,6 +8,7 @@ namespace Host
         public static void Main()
         {
             Scenes.Start();
+            UnityEngine.Engine.Step();
             string line;
             while ((line = Console.ReadLine()) != null && Commands.Run(line)) { }
         }

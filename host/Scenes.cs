@@ -24,6 +24,10 @@ namespace Host
             Engine.RegisterScene("Menu", BuildMenu);
             Engine.RegisterScene("Main", BuildMain);
             Engine.RegisterScene("Tutorial", BuildTutorial);
+            Obj("FPS").AddComponent<FPSDisplay>();
+            var reporter = Obj("Reporter");
+            reporter.AddComponent<Reporter>();
+            reporter.AddComponent<ReporterGUI>();
             Engine.LoadScene(first);
         }
 
@@ -50,13 +54,13 @@ namespace Host
             return sst;
         }
 
-        static void SoundManager(SwitchSoundToggle toggle)
+        static SoundManager SoundManager()
         {
             var go = Obj("SoundManager");
             var sm = go.AddComponent<SoundManager>();
             AudioSource Source(string name, string clip = null) => Audio(Obj(name, go.transform), clip);
             sm.musicData = p.musicData;
-            sm.Set("_soundToggle", toggle).Set("_buttonClick", Source("ButtonClick", "click"))
+            return sm.Set("_buttonClick", Source("ButtonClick", "click"))
                 .Set("selectSound", Source("SelectSound", "select")).Set("buyingSound", Source("BuyingSound", "buy"))
                 .Set("music", Source("Music")).Set("musicBg", Source("MusicBg"))
                 .Set("musicBgClips", p.musicData.musicDatas.Take(3).Select(m => Resources.Load<AudioClip>("Music/" + m.fileName)).ToArray());
@@ -64,6 +68,7 @@ namespace Host
 
         static void BuildMenu()
         {
+            var sound = SoundManager();
             Common();
             var transition = Obj("TransitionScene").AddComponent<TransitionScene>();
             var overlay = Img("Overlay", transition.transform);
@@ -71,16 +76,12 @@ namespace Host
             transition.Set("overlay", overlay);
             Obj("AppsFlyer").AddComponent<MyAppflyer>();
             Obj("Firebase").AddComponent<MyFirebaseAnalytics>();
-            Obj("FPS").AddComponent<FPSDisplay>();
-            var reporter = Obj("Reporter");
-            reporter.AddComponent<Reporter>();
-            reporter.AddComponent<ReporterGUI>();
 
             var canvasGo = UI("Canvas", null);
             var canvas = canvasGo.AddComponent<Canvas>();
             canvasGo.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1920);
             var c = canvasGo.transform;
-            SoundManager(SoundToggle(c));
+            sound.Set("_soundToggle", SoundToggle(c));
 
             var menu = UI("MenuScene", c).AddComponent<MenuScene>();
             menu.backgrounds = Enumerable.Range(1, 3).Select(i =>
@@ -215,7 +216,7 @@ namespace Host
         {
             var canvasGo = UI("Canvas", null);
             canvasGo.AddComponent<Canvas>();
-            SoundManager(SoundToggle(canvasGo.transform));
+            SoundManager().Set("_soundToggle", SoundToggle(canvasGo.transform));
             return canvasGo.transform;
         }
 
@@ -310,7 +311,7 @@ namespace Host
             var win = UI("WinPanel", c, false).AddComponent<WinPanel>();
             win.victoryImage = Img("Victory", win.transform);
             win.crowImage = Img("Crown", win.transform);
-            win.nextBtn = Btn("WinNextButton", win.transform);
+            win.nextBtn = Btn("WinNextButton", win.transform, tm.LoadHomeScene);
             win.homeBtn = Btn("WinHomeButton", win.transform, tm.LoadHomeScene);
             win.rewardImg = Img("WinReward", win.transform);
             win.stars = Enumerable.Range(1, 3).Select(i => Img("WinStar" + i, win.transform, "starGrey")).ToArray();

@@ -1,5 +1,5 @@
-// Stand-in for the Reporter log viewer asset: keeps the log lines it sees and draws the recent ones
-// with GUI.Label when ReporterGUI hands it the GUI pass.
+// Stand-in for the Reporter log viewer asset: keeps itself across scene loads, keeps the log lines it
+// sees and draws the recent ones with GUI.Label when ReporterGUI hands it the GUI pass.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +8,11 @@ public class Reporter : MonoBehaviour
     const int shown = 5;
     readonly List<string> lines = new List<string>();
 
-    void Awake() => Application.logMessageReceived += Keep;
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+        Application.logMessageReceived += Keep;
+    }
 
     void OnDestroy() => Application.logMessageReceived -= Keep;
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity Ads service: it shows nothing, logs the placement and reports the ad as
-// watched to the end. A test may set simulatedResult to make it report another outcome.
+// watched to the end. ADS_RESULT (Finished, Skipped or Failed) or a test's simulatedResult makes it
+// report another outcome.
 using System;
 
 namespace UnityEngine.Advertisements

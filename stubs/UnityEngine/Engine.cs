@@ -61,7 +61,7 @@ namespace UnityEngine
             Input.Reset();
             Time.Reset();
             AudioListener.volume = 1;
-            Advertisements.Advertisement.simulatedResult = Advertisements.ShowResult.Finished;
+            Advertisements.Advertisement.simulatedResult = Enum.TryParse(Environment.GetEnvironmentVariable("ADS_RESULT"), out Advertisements.ShowResult result) ? result : Advertisements.ShowResult.Finished;
             PlayerPrefs.Load();
             pendingScene = null;
             sceneName = "";
