@@ -121,10 +121,10 @@ namespace Host
 
         public static string Show()
         {
-            var lines = new List<string> { string.Format(CultureInfo.InvariantCulture, "scene {0}  time {1:0.00}", Engine.sceneName, Time.time) };
+            var lines = new List<string> { Format("scene {0}  time {1:0.00}", Engine.sceneName, Time.time) };
             var player = GameObject.FindGameObjectWithTag("Player");
             if (player != null)
-                lines.Add(string.Format(CultureInfo.InvariantCulture, "Player ({0:0.00}, {1:0.00}) heading {2:0}",
+                lines.Add(Format("Player ({0:0.00}, {1:0.00}) heading {2:0}",
                     player.transform.position.x, player.transform.position.y, player.transform.eulerAngles.z));
             var camera = UnityEngine.Object.FindObjectOfType<Camera>();
             if (camera != null)

@@ -42,13 +42,8 @@ namespace UnityEngine
             float sign = Math.Sign(from.x * to.y - from.y * to.x);
             return Angle(from, to) * (sign == 0 ? 1 : sign);
         }
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta)
-        {
-            Vector2 d = target - current;
-            float m = d.magnitude;
-            if (m <= maxDelta || m == 0) return target;
-            return current + d / m * maxDelta;
-        }
+        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta) =>
+            Vector3.MoveTowards(current, target, maxDelta);
         public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
