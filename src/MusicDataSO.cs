@@ -1,6 +1,7 @@
 using Evvezo.Data;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -59,8 +60,10 @@ public class MusicDataSO : ScriptableObject
             else
             {
                 // Other files are read as comma-separated text, and the first line is skipped as a
-                // header. Each later line needs at least five fields. An unparsable time becomes
-                // 0. The name is cut at the first dot, so "song.v2.csv" becomes "song".
+                // header. Each later line needs at least five fields. Times use a dot whatever the
+                // device locale, and an unparsable time becomes 0. The name is cut at the first
+                // dot, so "song.v2.csv" becomes "song". An entry with the same name is replaced in
+                // place.
                 MusicData musicData = new MusicData();
                 string name = file.Substring(file.LastIndexOf("/") + 1);
                 name = name.Split('.')[0];
@@ -72,13 +75,21 @@ public class MusicDataSO : ScriptableObject
                     MusicTimeLine mtl = new MusicTimeLine();
                     string[] parameter = lines[j].Split(',');
                     float timeline = 0;
-                    mtl.timeline = float.TryParse(parameter[1], out timeline) ? timeline : 0;
+                    mtl.timeline = float.TryParse(parameter[1], NumberStyles.Float, CultureInfo.InvariantCulture, out timeline) ? timeline : 0;
                     mtl.TrkName = parameter[2];
                     mtl.nPartGuitar = parameter[3];
                     mtl.vPartGuitar = parameter[4];
                     musicData.musicTimeLines.Add(mtl);
                 }
-                musicDatas.Add(musicData);
+                int foundIndex = musicDatas.FindIndex(x => x.fileName == name);
+                if (foundIndex < 0)
+                {
+                    musicDatas.Add(musicData);
+                }
+                else
+                {
+                    musicDatas[foundIndex] = musicData;
+                }
             }
         }
     }

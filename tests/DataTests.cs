@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -9,11 +10,15 @@ public class DataTests : GameTest
     public void BeatFilesLoadInLevelOrderWithTheirTimes()
     {
         Engine.Reset();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var data = ScriptableObject.CreateInstance<MusicDataSO>();
+        Engine.Send(data, "OnEnable");
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(new[] { "01_Sunrise", "02_Highway", "03_Neon", "04_Horizon" }, data.musicDatas.Select(m => m.fileName));
         var csv = File.ReadAllLines(Application.streamingAssetsPath + "/MusicDataAsset/01_Sunrise.csv");
         Assert.Equal(csv.Length - 1, data.musicDatas[0].musicTimeLines.Count);
-        Assert.Equal(float.Parse(csv[1].Split(',')[1]), data.musicDatas[0].musicTimeLines[0].timeline);
+        Assert.Equal(float.Parse(csv[1].Split(',')[1], CultureInfo.InvariantCulture), data.musicDatas[0].musicTimeLines[0].timeline);
         var highway = data.musicDatas[1].musicTimeLines.Select(t => t.timeline).ToList();
         Assert.Equal(50, highway.Count);
         Assert.Equal(highway.OrderBy(t => t), highway);
