@@ -84,7 +84,7 @@ public class SoundManager : MonoBehaviour
 	{
 		StopBgMusic ();
 
-		// With no clip yet, loads level 1 and keeps the background music stopped.
+		// With no clip yet, loads and plays level 1 and keeps the background music stopped.
 		if ( music.clip == null ) {
 			PlaySongAtLevel(1,true);
 			
@@ -109,8 +109,8 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Levels are 1-based; one past the list picks a random track but still uses that level number
-	/// for the unlock check and a later disk load.
+	/// Levels are 1-based; one past the list picks a random track, which the on-time check and a
+	/// disk load then use, but still uses that level number for the unlock check.
 	/// </summary>
 	public string PlaySongAtLevel(int level,bool playFinishedLoad = false)
 	{
@@ -125,6 +125,9 @@ public class SoundManager : MonoBehaviour
 					music.clip = clip;
 					musicLenght = music.clip.length;
 					music.pitch = 1;
+					if(playFinishedLoad){
+						music.Play ();
+					}
 				}
 			} else {
 				StartCoroutine (IEPlaySongAtLevel (level,playFinishedLoad));
@@ -135,13 +138,14 @@ public class SoundManager : MonoBehaviour
 			
 			// Adds 1 so index is 1-based like level, then reads at index-1.
 			int index = UnityEngine.Random.Range (0, musicData.musicDatas.Count)+1;
+			levelData = index;
 			string fileName = musicData.musicDatas [index-1].fileName;
 			if (level <= levelHasUnlock) {
 				music.clip = Resources.Load("Music/" + fileName) as AudioClip;
 				musicLenght = music.clip.length;
 				music.pitch = 1;
 			}else {
-				StartCoroutine (IEPlaySongAtLevel (level,playFinishedLoad));				
+				StartCoroutine (IEPlaySongAtLevel (index,playFinishedLoad));				
 			}
 			return fileName;
 		}
@@ -149,7 +153,6 @@ public class SoundManager : MonoBehaviour
 
 	IEnumerator IEPlaySongAtLevel(int level,bool playFinishedLoad)
 	{
-		// Assumes level is within the list, which the random branch does not ensure.
 		string fileName = musicData.musicDatas [level-1].fileName;
 		string path = MenuScene.GetCurrentPath ();
 		string url = "file://"+path + fileName+".mp3";
@@ -294,7 +297,7 @@ public class SoundManager : MonoBehaviour
 	
 	public int CheckOnTime ()
 	{
-		// Uses the level from the last PlaySongAtLevel call, which must be within the list.
+		// Uses the track of the last PlaySongAtLevel call.
 		List<MusicTimeLine> musicTimes = musicData.musicDatas [levelData-1].musicTimeLines;
 		bool isFinished = false;
 		// Start value far above any real gap, so the first checked timeline always replaces it.

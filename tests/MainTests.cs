@@ -153,6 +153,9 @@ public class MainTests : GameTest
         Assert.Equal(-1, SoundManager.instance.CheckOnTime());
         music.time = beat + 0.15f;
         Assert.Equal(1, SoundManager.instance.CheckOnTime());
+        string track = SoundManager.instance.PlaySongAtLevel(5);
+        music.time = SoundManager.instance.musicData.musicDatas.Find(m => m.fileName == track).musicTimeLines[5].timeline;
+        Assert.Equal(0, SoundManager.instance.CheckOnTime());
     }
 
     [Fact]
