@@ -96,10 +96,10 @@ public class ShopManager : MonoBehaviour
                 _tempCarShop.carPriceText.text = _tempCarShop.price.ToString();
 
                 //Đã có save data
-                if (dataHasSaved)
+                if (dataHasSaved && i < listCarData.listCarData.Count)
                 {
-                    // Saved data is read by position, so adding sprites after a save runs past the
-                    // saved list.
+                    // Saved data is read by position; cars added after a save are past the saved
+                    // list and are set up as new.
                     _tempCarShop.id = listCarData.listCarData[i].id;
                     _tempCarShop.isActive = listCarData.listCarData[i].isActive;
                     if (_tempCarShop.isActive)

@@ -48,6 +48,11 @@ public class ShopTests : GameTest
         Assert.True(Slot(4).isActive);
         Assert.True(Shown(1, "Select"));
         Assert.Equal(Find("carShop(Clone)#4").transform, Find("Triangle").transform.parent);
+        StartWith(0, Saved(Cars(i => (i == 0 || i == 3, i == 3)).Take(5).ToArray()));
+        Assert.True(Slot(4).isActive);
+        Assert.False(Slot(7).isOwn || Slot(7).isActive);
+        Assert.Equal(6, Slot(7).id);
+        Assert.Contains("\"id\":6", PlayerPrefs.GetString("CarData"));
     }
 
     [Fact]
