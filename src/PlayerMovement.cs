@@ -426,7 +426,7 @@ public class PlayerMovement : MonoBehaviour
             
             carRigid.velocity += vecOffset*speed;
             var coin = SearchingCoin(wayT);
-            if(coin != null){
+            if(coin != null && wayT != null){
                 var currentTime = SoundManager.instance.GetMusic().time;
                 var diff = Vector2.Distance(coin.position, transform.position);
                 var timeRequire = coin.GetComponent<Coin>().timeLine - currentTime;
@@ -541,7 +541,7 @@ public class PlayerMovement : MonoBehaviour
         searchCoinGetCoin = DOTween.Sequence().AppendInterval(0.01f).AppendCallback(()=>{
             var wayT = SearchingStraight();
             var coin = SearchingCoin(wayT);
-            if(coin != null){
+            if(coin != null && wayT != null){
                 var currentTime = SoundManager.instance.GetMusic().time;
                 var diff = Vector2.Distance(coin.position, transform.position);
                 var timeRequire = coin.GetComponent<Coin>().timeLine - currentTime;
@@ -633,8 +633,9 @@ public class PlayerMovement : MonoBehaviour
         }
         Transform closestCoin = null;
         distan = 1000;
-        // Only children carrying a Coin count. The result is null when the way has none.
-        for (int i = 0; i < _ways.childCount; ++i){
+        // Only children carrying a Coin count. The result is null when no way was found or it has
+        // none.
+        for (int i = 0; _ways != null && i < _ways.childCount; ++i){
             Transform child = _ways.GetChild(i);
             if((child.position - transform.position).magnitude < distan && child.GetComponent<Coin>()) {
                 distan = (child.position - transform.position).magnitude;
@@ -657,9 +658,11 @@ public class PlayerMovement : MonoBehaviour
                 break;
             }
         }
-        Transform preStraight = waysContain.GetChild(findStraight-1);
+        Transform preStraight = findStraight > 0 ? waysContain.GetChild(findStraight-1) : null;
         if (preStraight != null) {
             Debug.Log("Revive by straight");
+            // The straight search starts again from here, as the car is moved back.
+            wayPass = findStraight-1;
             Vector3 pos = preStraight.transform.position;
             pos.z = transform.position.z;
             transform.position = pos;
