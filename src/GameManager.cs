@@ -234,13 +234,14 @@ public class GameManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Only classic mode stores stars. The stored best for a level is only ever raised.
+    /// Only classic mode stores stars. The stored best for a level is only ever raised. The first
+    /// win is a run with every star.
     /// </summary>
     private void SaveDataGame()
     {
         if (playType == PlayType.classic)
         {
-            if (!PlayerPrefs.HasKey($"first_win_level_{currentLevel}"))
+            if (starsGet == WayInitialization.instance.GetStarsNumber() && !PlayerPrefs.HasKey($"first_win_level_{currentLevel}"))
             {
                 MyFirebaseAnalytics.Instance.LogEvent($"first_win_level_{currentLevel}");
                 PlayerPrefs.SetInt($"first_win_level_{currentLevel}", 1);
@@ -293,7 +294,10 @@ public class GameManager : MonoBehaviour
         // The value is truncated, so 0.456 shows as 45.
         UIManager.instance.SetPercentFinish((int)(distance * 100));
         StartCoroutine(IELose());
-        MyFirebaseAnalytics.Instance.LogEvent("game_failed", point);
+        if (!isFinishLevel)
+        {
+            MyFirebaseAnalytics.Instance.LogEvent("game_failed", point);
+        }
     }
 
     /// <summary>
