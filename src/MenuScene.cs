@@ -104,6 +104,8 @@ public class MenuScene : MonoBehaviour
 
         s.Close();
         sr.Close();
+        // Unloaded so that the next load can open the same bundle.
+        www.assetBundle.Unload(false);
     }
 
     public void OnButtonDownload()

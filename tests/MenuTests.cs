@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -232,8 +233,8 @@ public class MenuTests : GameTest
     public void LoadFileLogsTheBundledString()
     {
         Start();
-        Run("click LoadFileButton", "wait 0.1");
-        Assert.True(Logged("Sample content from the bundle"));
+        Run("click LoadFileButton", "wait 0.1", "click LoadFileButton", "wait 0.1");
+        Assert.Equal(2, Log.Count(l => l == "Sample content from the bundle"));
     }
 
     [Fact]

@@ -56,6 +56,7 @@ namespace UnityEngine
             scenes.Clear();
             assets.Clear();
             Resources.cache.Clear();
+            AssetBundle.loaded.Clear();
             Physics2D.contacts.Clear();
             GUI.labels.Clear();
             Input.Reset();

@@ -97,6 +97,7 @@ namespace UnityEngine
     public sealed class WWW
     {
         readonly Loader loader;
+        AssetBundle bundle;
 
         public WWW(string url) { loader = new Loader(url); }
 
@@ -106,15 +107,35 @@ namespace UnityEngine
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) =>
             AudioClip.FromMpeg(Path.GetFileNameWithoutExtension(loader.url), loader.data);
 
-        public AssetBundle assetBundle => new AssetBundle(loader.data);
+        /// <summary>Opened once per WWW.</summary>
+        public AssetBundle assetBundle => bundle ?? (bundle = AssetBundle.Open(loader.url, loader.data));
     }
 
-    /// <summary>A bundle is a zip file whose entries are the assets' bytes.</summary>
+    /// <summary>A bundle is a zip file whose entries are the assets' bytes. As in Unity, the same
+    /// bundle cannot be opened again until it is unloaded.</summary>
     public sealed class AssetBundle : Object
     {
+        internal static readonly HashSet<string> loaded = new HashSet<string>();
+        readonly string source;
         readonly byte[] zip;
 
-        internal AssetBundle(byte[] zip) { this.zip = zip; }
+        AssetBundle(string source, byte[] zip)
+        {
+            this.source = source;
+            this.zip = zip;
+        }
+
+        internal static AssetBundle Open(string source, byte[] zip)
+        {
+            if (!loaded.Add(source))
+            {
+                Debug.LogError("The AssetBundle '" + source + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                return null;
+            }
+            return new AssetBundle(source, zip);
+        }
+
+        public void Unload(bool unloadAllLoadedObjects) => loaded.Remove(source);
 
         public Object LoadAsset(string name, Type type)
         {
