@@ -39,26 +39,20 @@ public class CarView : MonoBehaviour
                 // Each effect is scaled 5x and placed 0.75 below the car and 0.05 toward the
                 // camera.
                 efx.transform.localScale = Vector3.one * 5;
-                var pos = efx.transform.localPosition;
-                pos = new Vector3(0, -0.75f, -0.05f);
-                efx.transform.localPosition = pos;
+                efx.transform.localPosition = new Vector3(0, -0.75f, -0.05f);
             }
             if (carSpriteName.StartsWith("car7"))
             {
                 var efx = Instantiate(ShopManager.instance.carsSprite.sevenCarEfx, transform);
                 efx.transform.localScale = Vector3.one * 5;
-                var pos = efx.transform.localPosition;
-                pos = new Vector3(0, -0.75f, -0.05f);
-                efx.transform.localPosition = pos;
+                efx.transform.localPosition = new Vector3(0, -0.75f, -0.05f);
             }
             
             if (id == 0)
             {
                 var efx = Instantiate(ShopManager.instance.carsSprite.firstCarEfx, transform);
                 efx.transform.localScale = Vector3.one * 5;
-                var pos = efx.transform.localPosition;
-                pos = new Vector3(0, -0.75f, -0.05f);
-                efx.transform.localPosition = pos;
+                efx.transform.localPosition = new Vector3(0, -0.75f, -0.05f);
             }
 
         }

@@ -247,12 +247,11 @@ public class GameManager : MonoBehaviour
                 PlayerPrefs.SetInt($"first_win_level_{currentLevel}", 1);
             }
 
-            int starsEarn = starsGet;
-            if (PlayerPrefs.GetInt($"levelStars_{currentLevel}") < starsEarn)
+            if (PlayerPrefs.GetInt($"levelStars_{currentLevel}") < starsGet)
             {
-                PlayerPrefs.SetInt($"levelStars_{currentLevel}", starsEarn);
+                PlayerPrefs.SetInt($"levelStars_{currentLevel}", starsGet);
             }
-            losePanel.SetStars(starsEarn);
+            losePanel.SetStars(starsGet);
         }
     }
     /// <summary>

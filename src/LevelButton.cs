@@ -29,9 +29,7 @@ public class LevelButton : MonoBehaviour
                 PlayerPrefs.SetInt(key, 1);
             }
         }
-        var parent = transform.parent;
-        var levelCount = parent.GetSiblingIndex();
-        var siblingIndex = gameObject.transform.GetSiblingIndex();
+        var siblingIndex = transform.GetSiblingIndex();
         // The level number comes from this button's order among its siblings, so reordering
         // buttons in the hierarchy changes which song each one plays.
         level = siblingIndex + 1;

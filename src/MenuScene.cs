@@ -122,7 +122,6 @@ public class MenuScene : MonoBehaviour
         Debug.Log("DownloadMusicAt " + levelDownload);
         // Level is 1-based; linkDownload must line up index for index with songNames.
         var link = linkDownload[level - 1];
-        var nameSong = songNames[level - 1];
 
         downloadCorotine = StartCoroutine(IEDownloadMusic(link, level));
     }
@@ -236,7 +235,6 @@ public class MenuScene : MonoBehaviour
 
     public static string GetCurrentPath()
     {
-        var path = Application.persistentDataPath + "/";
-        return path;
+        return Application.persistentDataPath + "/";
     }
 }

@@ -33,10 +33,9 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler
 
         if (_scrollRect)
         {
-            Vector2 moveTo = Vector2.zero;
             // Each slot is taken as 368 wide with a 20 offset: index 2 scrolls content x to -716;
             // y is kept.
-            moveTo = new Vector2(-index * 368 + 20, _scrollRect.content.anchoredPosition.y);
+            Vector2 moveTo = new Vector2(-index * 368 + 20, _scrollRect.content.anchoredPosition.y);
             // A new slide replaces the running one.
             StopAllCoroutines();
             StartCoroutine(RunIntoPosAt(moveTo, speed));

@@ -146,27 +146,21 @@ public class ShopManager : MonoBehaviour
                     // The effect prefabs are scaled by 500 and set at z -50 so they show in front
                     // of the UI slot.
                     _spawnEfx.transform.localScale = Vector3.one * 500;
-                    Vector3 _locPos = _spawnEfx.transform.localPosition;
-                    _locPos = new Vector3(0, 0, -50);
-                    _spawnEfx.transform.localPosition = _locPos;
+                    _spawnEfx.transform.localPosition = new Vector3(0, 0, -50);
                 }
 
                 if (carsSprite.carSprites[i].name.StartsWith("car7"))
                 {
                     GameObject _spawnEfx = Instantiate(carsSprite.sevenCarEfx, _tempCarShop.transform);
                     _spawnEfx.transform.localScale = Vector3.one * 500;
-                    Vector3 _locPos = _spawnEfx.transform.localPosition;
-                    _locPos = new Vector3(0, 0, -50);
-                    _spawnEfx.transform.localPosition = _locPos;
+                    _spawnEfx.transform.localPosition = new Vector3(0, 0, -50);
                 }
 
                 if (i == 0)
                 {
                     GameObject _spawnEfx = Instantiate(carsSprite.firstCarEfx, _tempCarShop.transform);
                     _spawnEfx.transform.localScale = Vector3.one * 500;
-                    Vector3 _locPos = _spawnEfx.transform.localPosition;
-                    _locPos = new Vector3(0, 0, -50);
-                    _spawnEfx.transform.localPosition = _locPos;
+                    _spawnEfx.transform.localPosition = new Vector3(0, 0, -50);
                 }
 
                 l_carShop.Add(_tempCarShop);

@@ -91,8 +91,6 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void WhenStart()
     {
-        RectTransform shopRect = b_openShop.GetComponent<RectTransform>();
-
         originVec = b_openShop.GetComponent<RectTransform>().anchoredPosition;
         // A new enumerator is passed here, so this does not stop the ShowAllButton already running
         // from Start.
@@ -125,13 +123,6 @@ public class UIManager : MonoBehaviour
     }
     void MoveTapToStart()
     {
-        RectTransform starTrans = tapStart_go.GetComponent<RectTransform>();
-
-        // Computed but never used; only the color fade below runs.
-        Vector2 hiddenPos = new Vector2(starTrans.anchoredPosition.x, starTrans.anchoredPosition.y + 2000);
-
-
-
         Color from = Color.white;
         Color to = new Color(1, 1, 1, 0);
         // Fades every Image and Text under tapStart from opaque white to transparent over 0.5s.
