@@ -51,7 +51,7 @@ public class CarCollider : MonoBehaviour
             // Velocity is cleared before the car is moved on through the section.
             _playerMove.ResetVelocity();
             Debug.Log("end section");
-            _playerMove.GoThroughSection((Vector2) col.transform.position);
+            _playerMove.GoThroughSection(col.transform.position);
             if (GameManager.instance)
             {
                 GameManager.instance.SwitchingColorChangeSection();

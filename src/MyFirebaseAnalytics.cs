@@ -57,7 +57,7 @@ public class MyFirebaseAnalytics : Singleton<MyFirebaseAnalytics>
     }
     public void LogEvent(string text)
     {
-        FirebaseAnalytics.LogEvent(text); ;
+        FirebaseAnalytics.LogEvent(text);
     }
     /// <summary>
     /// Sends the event with one integer parameter named "score".

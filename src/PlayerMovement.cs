@@ -218,7 +218,7 @@ public class PlayerMovement : MonoBehaviour
             DriftPoint _drift = hitDrift.transform.GetComponent<DriftPoint>();
             if (_drift && _drift != driftFound)
             {
-                SetDriftPoint(hitDrift.transform.GetComponent<DriftPoint>());
+                SetDriftPoint(_drift);
                 driftFound = _drift;
                 driftFoundPos = transform.position;
                 driftFoundDir = _drift.directionCome;               
@@ -345,7 +345,7 @@ public class PlayerMovement : MonoBehaviour
                     pointDrift.endTouchAction();
                 // Marks the point as passed so its end action and roundabout exit run once, until
                 // a revive clears it.
-                driftPointPass = pointDrift;;
+                driftPointPass = pointDrift;
             }
             AfterDrift(continueDirect, velocityNormal, pointDrift.clockwise);                  
             isDrafting = false;
@@ -663,7 +663,7 @@ public class PlayerMovement : MonoBehaviour
             Debug.Log("Revive by straight");
             // The straight search starts again from here, as the car is moved back.
             wayPass = findStraight-1;
-            Vector3 pos = preStraight.transform.position;
+            Vector3 pos = preStraight.position;
             pos.z = transform.position.z;
             transform.position = pos;
             if(preStraight.GetComponent<Way>()){

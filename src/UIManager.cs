@@ -127,7 +127,7 @@ public class UIManager : MonoBehaviour
         Color to = new Color(1, 1, 1, 0);
         // Fades every Image and Text under tapStart from opaque white to transparent over 0.5s.
         iTween.ValueTo(gameObject, iTween.Hash("from", from, "to", to, "easetype", "linear"
-            , "onupdatetarget", gameObject, "onupdate", TAP_TO_START_COLOR, "time", 0.5f)); ;
+            , "onupdatetarget", gameObject, "onupdate", TAP_TO_START_COLOR, "time", 0.5f));
 
     }
 
@@ -177,7 +177,7 @@ public class UIManager : MonoBehaviour
         RectTransform r = b_setting.GetComponent<RectTransform>();
 
         // Only x changes; y keeps each button's layout position.
-        r.anchoredPosition = r.anchoredPosition = new Vector2(value.x, r.anchoredPosition.y);
+        r.anchoredPosition = new Vector2(value.x, r.anchoredPosition.y);
 
 
     }
@@ -245,7 +245,7 @@ public class UIManager : MonoBehaviour
         go.transform.DOScale(0.46875f, t).SetEase(Ease.InOutQuad).SetDelay(t);
         go.transform.DOMove(transform.transform.position, t).SetDelay(t).OnComplete(() =>
         {
-            Destroy(go.gameObject);
+            Destroy(go);
         });
     }
 

@@ -460,7 +460,7 @@ public class WayInitialization : MonoBehaviour
     /// </summary>
     void CreateSpeedUpWay(Transform parent, int level)
     {
-        int loopNum = (int)wayPrefabs.speedUpWaysNumber;
+        int loopNum = wayPrefabs.speedUpWaysNumber;
 
         for (int i = 0; i < loopNum; i++)
         {
