@@ -18,7 +18,7 @@ public class CarCollider : MonoBehaviour
     /// </summary>
     private void OnCollisionEnter2D(Collision2D col)
     {
-        if (col.gameObject.tag.Equals("wall")|| col.gameObject.tag.Equals("curvewall"))
+        if (col.gameObject.tag.Equals(StringClass.WALL)|| col.gameObject.tag.Equals(StringClass.CURVEWALL))
         {
             _cameraFollow.ShakeCameraWhenCrash();
             _playerMove.CarCrashed();
@@ -45,7 +45,7 @@ public class CarCollider : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D col)
     {
-        if (col.gameObject.tag.Equals("endSection"))
+        if (col.gameObject.tag.Equals(StringClass.END_SECTION))
         {
             
             // Velocity is cleared before the car is moved on through the section.
@@ -59,12 +59,12 @@ public class CarCollider : MonoBehaviour
 
 
         }
-        if (col.gameObject.tag.Equals("beginSection"))
+        if (col.gameObject.tag.Equals(StringClass.BEGIN_SECTION))
         {
             _playerMove.GoBeginSection();
         }
 
-        if (col.gameObject.tag.Equals("star"))
+        if (col.gameObject.tag.Equals(StringClass.STAR))
         {
             // The same factor goes to the UI animation and to GameManager, so keep both calls
             // using scaleMul.
@@ -76,7 +76,7 @@ public class CarCollider : MonoBehaviour
             
         }
 
-        if (col.gameObject.tag.Equals("coin"))
+        if (col.gameObject.tag.Equals(StringClass.COIN))
         {
             // Without a SoundManager the coin still counts, but no speed-up check runs.
             if ( SoundManager.instance)

@@ -27,7 +27,7 @@ public class DailyRewardManager : MonoBehaviour
             rewards[i] = rewardContain.GetChild(i).GetComponent<MyReward>();
         }
 
-        var dayReward = PlayerPrefs.GetInt("rewardDay");
+        var dayReward = PlayerPrefs.GetInt(StringClass.DAILY_REWARD_DAY);
 
          // rewardDay runs from 0 to 5. At 5 it wraps to 0, so every reward shows unclaimed again.
          if (dayReward== 5)
@@ -42,7 +42,7 @@ public class DailyRewardManager : MonoBehaviour
             rewards[i].isRecieved = true;
         }
         
-        var lastDailyRward =  PlayerPrefs.GetString("dailyReward");
+        var lastDailyRward =  PlayerPrefs.GetString(StringClass.DAILY_REWARD);
 
         // With no saved date, default(DateTime) is earlier than today, so a first run always
         // offers the reward.
@@ -67,8 +67,8 @@ public class DailyRewardManager : MonoBehaviour
     public void GetReward()
     {
         // Saving today's date blocks another claim until the date changes.
-        PlayerPrefs.SetString("dailyReward", DateTime.Today.ToString());
-        var dayReward = PlayerPrefs.GetInt("rewardDay");
+        PlayerPrefs.SetString(StringClass.DAILY_REWARD, DateTime.Today.ToString());
+        var dayReward = PlayerPrefs.GetInt(StringClass.DAILY_REWARD_DAY);
 
         if (dayReward == 5)
         {
@@ -78,9 +78,9 @@ public class DailyRewardManager : MonoBehaviour
         rewards[dayReward].GetReward();
         buttonGetReward.interactable = false;
         // Saved as index+1, so after the fifth reward it reads 5 and wraps on the next read.
-        PlayerPrefs.SetInt("rewardDay",dayReward+1);
+        PlayerPrefs.SetInt(StringClass.DAILY_REWARD_DAY,dayReward+1);
         StartCoroutine(delayTurnOffPanel(0.2f));
-        var coin = PlayerPrefs.GetInt("coinSave");
+        var coin = PlayerPrefs.GetInt(StringClass.COIN_SAVE);
         ShopManager.instance.goldText.text = coin.ToString();
     }
     

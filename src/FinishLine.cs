@@ -7,7 +7,7 @@ public class FinishLine : MonoBehaviour
     {
         // Without a GameManager the finish line ends the tutorial, so TutorialManager must exist
         // then.
-        if (col.gameObject.tag.Equals("Player"))
+        if (col.gameObject.tag.Equals(StringClass.PLAYER))
         {
             if (GameManager.instance)
             {

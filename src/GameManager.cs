@@ -85,7 +85,7 @@ public class GameManager : MonoBehaviour
             MyFirebaseAnalytics.Instance.LogEvent("first_endless");
             PlayerPrefs.SetInt("first_endless", 1);
         }
-        coin = PlayerPrefs.GetInt("coinSave");
+        coin = PlayerPrefs.GetInt(StringClass.COIN_SAVE);
         currentLevel = UserData.CurrentLevel;
         SwitchingColorChangeSection();
         GetPointPerSecond();
@@ -101,7 +101,7 @@ public class GameManager : MonoBehaviour
         LevelWays levelWays = levelWayTrans.GetComponent<LevelWays>();
         for (int i = 0; i < 2; i++)
         {
-            float totalTimeLine = levelWays.totalTimeLine * 7;
+            float totalTimeLine = levelWays.totalTimeLine * PlayerMovement.speedDefault;
             float Percent = levelWays.starsPos[i] / totalTimeLine;
             UIManager.instance.runPower.SetStarPosition(i, Percent);
         }
@@ -183,7 +183,7 @@ public class GameManager : MonoBehaviour
     }
     public void SaveCoin()
     {
-        PlayerPrefs.SetInt("coinSave", coin);
+        PlayerPrefs.SetInt(StringClass.COIN_SAVE, coin);
     }
     public void TakeCoin()
     {
@@ -247,9 +247,9 @@ public class GameManager : MonoBehaviour
                 PlayerPrefs.SetInt($"first_win_level_{currentLevel}", 1);
             }
 
-            if (PlayerPrefs.GetInt($"levelStars_{currentLevel}") < starsGet)
+            if (PlayerPrefs.GetInt(StringClass.LEVEL_STARS + currentLevel) < starsGet)
             {
-                PlayerPrefs.SetInt($"levelStars_{currentLevel}", starsGet);
+                PlayerPrefs.SetInt(StringClass.LEVEL_STARS + currentLevel, starsGet);
             }
             losePanel.SetStars(starsGet);
         }
@@ -262,11 +262,11 @@ public class GameManager : MonoBehaviour
     {
         if (playType == PlayType.endless)
         {
-            int highscore = PlayerPrefs.GetInt("highScore");
+            int highscore = PlayerPrefs.GetInt(StringClass.HIGH_SCORE);
             if (point > highscore)
             {
                 highscore = point;
-                PlayerPrefs.SetInt("highScore", highscore);
+                PlayerPrefs.SetInt(StringClass.HIGH_SCORE, highscore);
                 MyFirebaseAnalytics.Instance.LogEvent("new_highscore");
                 UIManager.instance.newHighScoreImage.gameObject.SetActive(true);
             }

@@ -49,7 +49,7 @@ public class LevelButton : MonoBehaviour
         if (hasKey)
         {
             buttonPlay.image.sprite = unlocked;
-            var starValue = PlayerPrefs.GetInt("levelStars_" + level);
+            var starValue = PlayerPrefs.GetInt(StringClass.LEVEL_STARS + level);
             // Stored stars above the length of the stars array would index past it.
             for (int i = 0; i < starValue; i++)
             {
@@ -71,7 +71,7 @@ public class LevelButton : MonoBehaviour
         if (hasKey)
         {
             buttonPlay.image.sprite = unlocked;
-            var starValue = PlayerPrefs.GetInt("levelStars_" + level);
+            var starValue = PlayerPrefs.GetInt(StringClass.LEVEL_STARS + level);
             for (int i = 0; i < starValue; i++)
             {
                 stars[i].sprite = starYellow;

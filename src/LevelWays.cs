@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// starsPos uses the units of totalTimeLine × 7, which is how SetStarsOnPowerBar reads it.
+/// starsPos uses the units of totalTimeLine × PlayerMovement.speedDefault (7), which is how
+/// SetStarsOnPowerBar reads it.
 /// </summary>
 public class LevelWays : MonoBehaviour
 {

@@ -179,7 +179,7 @@ public class MenuScene : MonoBehaviour
 
             yield return new WaitForEndOfFrame();
             // The downloaded flag is saved only after the file is written and a frame has passed.
-            PlayerPrefs.SetInt("hasDownload_" + level, 1);
+            PlayerPrefs.SetInt(StringClass.HAS_DOWNLOAD + level, 1);
         }
     }
 

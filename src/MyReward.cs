@@ -30,7 +30,7 @@ public class MyReward : MonoBehaviour
     public void GetReward() {
         if (isRecieved) {
             // A missing "coinSave" key reads as 0, so the first reward starts the total from zero.
-            if (!randomCarDay) PlayerPrefs.SetInt("coinSave", PlayerPrefs.GetInt("coinSave") + rewardValue);
+            if (!randomCarDay) PlayerPrefs.SetInt(StringClass.COIN_SAVE, PlayerPrefs.GetInt(StringClass.COIN_SAVE) + rewardValue);
             else ShopManager.instance.RandomCars(null);
         }
     }

@@ -591,7 +591,7 @@ public class PlayerMovement : MonoBehaviour
                 break;
             }
             Transform road = waysContain.GetChild(j);
-            if (road.tag.Equals("wall"))
+            if (road.tag.Equals(StringClass.WALL))
             {
                 if((road.position - transform.position).magnitude < distan && road.position.z > transform.position.z){
                         distan = (road.position - transform.position).magnitude;

@@ -19,7 +19,7 @@ public class Tunnel : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D col)
     {
-        if (col.tag.Equals("Player"))
+        if (col.tag.Equals(StringClass.PLAYER))
         {
             // Car is drawn one order above the tunnel sprite so it shows on top inside; the
             // first-curve renderer takes the tunnel's own order.

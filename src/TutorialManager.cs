@@ -86,7 +86,7 @@ public class TutorialManager : MonoBehaviour
                 // times.
                 carTutorial.finishStepOneAction += () =>
                 {
-                    ShowTutorialText("Release Touch");
+                    ShowTutorialText(RELEASE_TOUCH);
                     inputType = InputType.endDrag;
                     CarSlowSpeed();
                     step++;
@@ -102,7 +102,7 @@ public class TutorialManager : MonoBehaviour
                 carTutorial.GetComponent<Rigidbody2D>().isKinematic = false;
                 carTutorial.finishStepFiveAction += () =>
                 {
-                    ShowTutorialText("Release Touch");
+                    ShowTutorialText(RELEASE_TOUCH);
 
                     inputType = InputType.endDrag;
                     CarSlowSpeed();
@@ -161,7 +161,7 @@ public class TutorialManager : MonoBehaviour
             if (step == 2)
             {
                 CarSlowSpeed();
-                ShowTutorialText("Keep Touch!!");
+                ShowTutorialText(KEEP_TOUCH);
                 carTutorial.finishStepOneAction = null;
                 carTutorial.GetComponent<Rigidbody2D>().isKinematic = true;
                 carTutorial.GetComponent<Rigidbody2D>().angularVelocity = 0;
@@ -170,7 +170,7 @@ public class TutorialManager : MonoBehaviour
             if (step == 6) //second run
             {
                 CarSlowSpeed();
-                ShowTutorialText("Keep Touch!!");
+                ShowTutorialText(KEEP_TOUCH);
                 carTutorial.finishStepFiveAction = null;
                 carTutorial.GetComponent<Rigidbody2D>().isKinematic = true;
                 carTutorial.GetComponent<Rigidbody2D>().angularVelocity = 0;
@@ -197,7 +197,7 @@ public class TutorialManager : MonoBehaviour
             inputType = InputType.touch;
             CarSlowSpeed();
 
-            ShowTutorialText("Touch and hold!!");
+            ShowTutorialText(TOUCH_AND_HOLD);
             screenBlock.SetActive(false);
             step++;
         }
@@ -205,7 +205,7 @@ public class TutorialManager : MonoBehaviour
         {
             inputType = InputType.touch;
             CarSlowSpeed();
-            ShowTutorialText("Touch and hold!!");
+            ShowTutorialText(TOUCH_AND_HOLD);
             screenBlock.SetActive(false);
             // Re-enables Update after the pause set at step 3.
             continueTutorial = true;

@@ -67,7 +67,7 @@ public class UIManager : MonoBehaviour
         {
             runPower.gameObject.SetActive(false);
             highScore.gameObject.SetActive(true);
-            highScore.text = PlayerPrefs.GetInt("highScore").ToString();
+            highScore.text = PlayerPrefs.GetInt(StringClass.HIGH_SCORE).ToString();
         }
         // Records the shop button's resting x; all button slide tweens start from this value.
         originVec = b_openShop.GetComponent<RectTransform>().anchoredPosition;

@@ -515,14 +515,14 @@ public class WayInitialization : MonoBehaviour
                 var bcBeginCol = parentTrans.AddComponent<BoxCollider2D>();
                 bcBeginCol.isTrigger = true;
                 bcBeginCol.size = new Vector2(bcBeginCol.size.x, wayLenght);
-                parentTrans.tag = "endSection";
+                parentTrans.tag = StringClass.END_SECTION;
             }
             if (i == loopNum - 1)
             {
                 var bcEndCol = parentTrans.AddComponent<BoxCollider2D>();
                 bcEndCol.isTrigger = true;
                 bcEndCol.size = new Vector2(bcEndCol.size.x, wayLenght);
-                parentTrans.tag = "beginSection";
+                parentTrans.tag = StringClass.BEGIN_SECTION;
             }
 
             float wayLenghtCompare;
