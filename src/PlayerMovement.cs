@@ -19,11 +19,11 @@ public class PlayerMovement : MonoBehaviour
 
     [SerializeField]
     private DriftPoint pointDrift;
-    private bool isDrafting;
+    private bool isDrifting;
 
     private Rigidbody2D carRigid;
     private SpringJoint2D springJoint;
-    private bool canDraft;
+    private bool canDrift;
     private LineRenderer _lineRender;
     [SerializeField]
     private CarView _carView;
@@ -131,7 +131,7 @@ public class PlayerMovement : MonoBehaviour
                     _lineRender.SetPositions(point);
                     // The first frame in range attaches the spring, and later frames steer around
                     // the pivot. If OnTouchDrift rejects the point, it is tried again every frame.
-                    if (!canDraft)
+                    if (!canDrift)
                     {
                         OnTouchDrift();
                     }
@@ -188,7 +188,7 @@ public class PlayerMovement : MonoBehaviour
                 }
                 startTouch = false;
             }
-            if (!isDrafting) {
+            if (!isDrifting) {
                 RaycastDriftPoint();
             }
             if (!afterDrift && isStarted )
@@ -241,7 +241,7 @@ public class PlayerMovement : MonoBehaviour
             searchCoinGetCoin.Kill();
             centerSequence.Kill();
             float distance = Vector2.Distance(transform.position, pointDrift.transform.position);
-            canDraft = true;
+            canDrift = true;
             springJoint.connectedBody = pointDrift.GetComponent<Rigidbody2D>();
             springJoint.autoConfigureDistance = false;
             // Fixes the spring length at the current gap, so the car circles the pivot at this
@@ -259,7 +259,7 @@ public class PlayerMovement : MonoBehaviour
         }
     }
     void OnDragDrift() {
-        isDrafting = true;
+        isDrifting = true;
         curveDistanceAdd += Vector2.Distance(transform.position , carPosi);
         carPosi = transform.position;
         Vector2 dirTemp = pointDrift.transform.position - transform.position;
@@ -269,8 +269,8 @@ public class PlayerMovement : MonoBehaviour
         // Drift speed grows with the distance to the pivot, so the turn rate stays the same at any
         // radius. With speed 7 the car turns at 1.1 × 7 / 2.75 = 2.8 rad/s. That is 7.7 units/s at
         // radius 2.75 and 11.2 at the 4-unit grab limit.
-        float hasDriftType = dirTemp.magnitude/halfCurve;
-        float speedDrift = 1.1f*hasDriftType;
+        float radiusRatio = dirTemp.magnitude/halfCurve;
+        float speedDrift = 1.1f*radiusRatio;
         if (pointDrift.clockwise)
         {
             carRigid.velocity = dirRotated * speed * speedDrift;
@@ -291,7 +291,7 @@ public class PlayerMovement : MonoBehaviour
                 return;
             }
         }
-        if (isDrafting && !endGame)
+        if (isDrifting && !endGame)
         {
             
             _carView.HideSling();
@@ -348,13 +348,13 @@ public class PlayerMovement : MonoBehaviour
                 driftPointPass = pointDrift;
             }
             AfterDrift(continueDirect, velocityNormal, pointDrift.clockwise);                  
-            isDrafting = false;
-            canDraft = false;
+            isDrifting = false;
+            canDrift = false;
         }
     }
     IEnumerator delayDrift() {
         yield return null;
-        canDraft = true;
+        canDrift = true;
     }
 
 
@@ -467,7 +467,7 @@ public class PlayerMovement : MonoBehaviour
         // over.
         carRigid.velocity = carDirection * speed;
 
-        float timer2  = 0;
+        float timeOnStraight  = 0;
         Transform prevCoin = null;
 
         // This loops every 0.01 s until it is killed here, by a new drift touch, by ResetVelocity,
@@ -475,7 +475,7 @@ public class PlayerMovement : MonoBehaviour
         centerSequence = DOTween.Sequence().AppendInterval(0.01f).AppendCallback(()=>{
             var wayT = SearchingStraight();
             if(wayT!=null){
-                timer2 +=0.01f;
+                timeOnStraight +=0.01f;
                 Vector2 motorT = Vector2.zero;
                 if(direct == Vector2.right || direct == Vector2.left){
                     // Steers toward the straight's center line so the current offset would close
@@ -488,10 +488,10 @@ public class PlayerMovement : MonoBehaviour
                 }
                 var coin = SearchingCoin(wayT);
                 if(coin){
-                    // timer2 only grows while a straight is found, so coin pacing runs only on the
-                    // first such tick. Later ticks keep whatever along-axis speed they already
-                    // have.
-                    if(timer2 < 0.02f){
+                    // timeOnStraight only grows while a straight is found, so coin pacing runs
+                    // only on the first such tick. Later ticks keep whatever along-axis speed they
+                    // already have.
+                    if(timeOnStraight < 0.02f){
                         prevCoin = coin;
                         var currentTime = SoundManager.instance.GetMusic().time;
                         var diff = Vector2.Distance(coin.position, transform.position);
@@ -681,7 +681,7 @@ public class PlayerMovement : MonoBehaviour
         }
         catch{}
         
-        canDraft = false;
+        canDrift = false;
 
         carDirection = driftFoundDir;
         // The car is stopped and not started, so the next release restarts it from Update. That

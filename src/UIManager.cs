@@ -230,12 +230,12 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void StarAnimation(Vector2 starPos, float timeDelay)
     {
-        Transform transform = runPower.GetNextStarTransform();
-        if (transform == null)
+        Transform nextStar = runPower.GetNextStarTransform();
+        if (nextStar == null)
         {
             return;
         }
-        GameObject go = Instantiate(starPrefab, this.transform);
+        GameObject go = Instantiate(starPrefab, transform);
         // Fixed anchored position (540, 960) is the center of a 1080x1920 reference canvas.
         go.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(540f, 960f);
         float t = timeDelay / 2;
@@ -243,7 +243,7 @@ public class UIManager : MonoBehaviour
         go.transform.DOMove(new Vector3(Screen.width / 2, Screen.height / 2 + 300), t);
 
         go.transform.DOScale(0.46875f, t).SetEase(Ease.InOutQuad).SetDelay(t);
-        go.transform.DOMove(transform.transform.position, t).SetDelay(t).OnComplete(() =>
+        go.transform.DOMove(nextStar.position, t).SetDelay(t).OnComplete(() =>
         {
             Destroy(go);
         });
