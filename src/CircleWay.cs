@@ -16,9 +16,9 @@ public class CircleWay : MonoBehaviour
     /// </summary>
     void Start()
     {
-        var vector3 = endWay.transform.position;
-        vector3.z = -endWayDepth;
-        endWay.transform.position = vector3;
+        var endWayPos = endWay.transform.position;
+        endWayPos.z = -endWayDepth;
+        endWay.transform.position = endWayPos;
         foreach (var coin in endWay.GetComponentsInChildren<Coin>())
         {
             coin.GetComponent<BoxCollider2D>().enabled = false;
@@ -46,9 +46,9 @@ public class CircleWay : MonoBehaviour
                 edge.enabled = false;
             }
 
-            var vector3 = endWay.transform.position;
-            vector3.z = -0.1f;
-            endWay.transform.position = vector3;
+            var endWayPos = endWay.transform.position;
+            endWayPos.z = -0.1f;
+            endWay.transform.position = endWayPos;
 
             // Every child of endWay needs a BoxCollider2D, or GetComponent returns null here.
             for (int i = 0; i < endWay.transform.childCount; i++)
@@ -74,9 +74,9 @@ public class CircleWay : MonoBehaviour
                 edge.enabled = true;
             }
 
-            var vector3 = endWay.transform.position;
-            vector3.z = -endWayDepth;
-            endWay.transform.position = vector3;
+            var endWayPos = endWay.transform.position;
+            endWayPos.z = -endWayDepth;
+            endWay.transform.position = endWayPos;
         };
         
     }
